@@ -1,0 +1,24 @@
+using UnityEngine;
+
+public class MovingSatellite : MonoBehaviour {
+	private float speed;
+	
+    public void Start() {
+		// Always positive, so the satellite only moves right and only the right edge wraps.
+		speed = Random.Range(0.01f, 0.05f);
+    }
+	
+    public void FixedUpdate() {
+		if(transform.position.x > ((GameManager) GameObject.Find("GameManager").GetComponent(typeof(GameManager))).max_width/2 + 15) {
+			int new_x = - (((GameManager) GameObject.Find("GameManager").GetComponent(typeof(GameManager))).max_width/2) - 15;
+			Vector3 position_temp = transform.position;
+			position_temp.x = new_x;
+			transform.position = position_temp;
+		}
+		else {
+			Vector3 position_temp = transform.position;
+			position_temp.x += speed;
+			transform.position = position_temp;
+		}
+	}
+}
