@@ -188,6 +188,12 @@ public class GameManager : MonoBehaviour {
         }
     }
 
+    public void Update(){
+        holdReset();
+        checkZone();
+        manageObstacles();
+    }
+
     public void startResetting(){
         if(!resetting){
             resetting = true;
@@ -352,6 +358,10 @@ public class GameManager : MonoBehaviour {
         } else {
             ((TextMesh)GameObject.Find("ScoresResults").GetComponent (typeof(TextMesh))).text = "It seems there is a problem\nwith your Internet connection.\n\nThat must mean you are THE BEST!\n...for now.";
         }
+    }
+
+    public void confirmYes(){
+        confirmYes(confirm_what);
     }
 
     public void confirmYes(string what){

@@ -136,6 +136,45 @@ public class MelonController2D : MonoBehaviour
 		_transform = transform;
 	}
 	
+	public virtual void Update()
+	{
+		if(Input.GetKeyDown(KeyCode.Space))
+			startChargeJump();
+		else if(Input.GetKey(KeyCode.Space) && charging_jump)
+		{
+			lock_jump = false;
+			chargeJump();
+		}
+		else if(Input.GetKeyUp(KeyCode.Space) && charging_jump)
+			releaseJump();
+		
+		if(health <= 0 && !showingDeadMelon)
+		{
+			spawnDeadMelon();
+			renderer.enabled = false;
+		}
+	}
+	
+	public virtual void FixedUpdate()
+	{
+		if(Input.GetKey(KeyCode.LeftArrow))
+			pushLeft();
+		if(Input.GetKey(KeyCode.RightArrow))
+			pushRight();
+		
+		if(jumped && rigidbody2D.velocity.y < 0)
+			descending = true;
+		in_space = _transform.position.y > space_height;
+		if(_transform.position.y > GameObject.Find("Bar").transform.position.y)
+			min_height_passed = true;
+		
+		if(!pause)
+			manageGravity();
+		manageReentry();
+		manageMusic();
+		manageIndications();
+	}
+	
 	public virtual void pushLeft()
 	{
 		// The impulse is scaled by the fixed timestep. At a step of 0.02 it pushes by 0.36.
@@ -186,8 +225,8 @@ public class MelonController2D : MonoBehaviour
 	
 	public virtual void releaseJump()
 	{
-		// With lock_jump set, release does nothing. The method sets lock_jump again, so a second
-		// release also does nothing until the flag is cleared elsewhere.
+		// With lock_jump set, release does nothing. Holding the jump clears it; the method sets
+		// it again, so a second release does nothing.
 		if(!lock_jump)
 		{	
 			this.charging_jump = false;

@@ -1,0 +1,47 @@
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+// JOBS 9: the scores screen through GameManager, against the score server stand-in and without it.
+public class ScoresTests : SceneTest
+{
+    [Fact]
+    public void A_posted_score_comes_back_in_the_top_ten_and_with_its_rank()
+    {
+        var server = new ScoreServer(0);
+        new Thread(server.Serve) { IsBackground = true }.Start();
+        Proxy(server.Port);
+        PlayerPrefs.SetFloat("saved_height", 20397.5f);
+        PlayerPrefs.SetString("saved_height_text", "00020397.5Km");
+        server.Answer("/Melon/savescore.php?name=Ann&height=99999&height_txt=00099999Km&hash="
+            + GlobalManager.Md5Sum("9999900099999KmYOUR_SECRET_KEY" + SystemInfo.deviceUniqueIdentifier) + "&uid=" + SystemInfo.deviceUniqueIdentifier);
+        Host.Load("game");
+        Run("send GameManager showScoresScreen", "send GameManager toggleScores");
+        Assert.Equal("Enter your name to post score", Text("Title"));
+        Run("type Melvin | the Great One", "send GameManager confirmYes", "frames 1");
+        Assert.Equal("#2. Melvin _ the Great", Text("Name"));
+        Assert.Equal("00020397.5Km", Text("Height"));
+        Run("send GameManager toggleScores", "frames 1");
+        Assert.Equal("#1. Ann", Text("Name"));
+        Assert.Equal("#2. Melvin _ the Great", Named("Line_2").transform.Find("Name").GetComponent<TextMesh>().text);
+    }
+
+    [Fact]
+    public void The_score_server_refuses_a_score_with_a_wrong_hash()
+    {
+        var server = new ScoreServer(0);
+        Assert.StartsWith("refused", server.Answer("/Melon/savescore.php?name=Cheat&height=1&height_txt=1m&hash=00&uid=x"));
+        Assert.Equal("", server.Answer("/Melon/getscores.php"));
+    }
+
+    [Fact]
+    public void Offline_the_scores_screen_says_whoops_and_explains_the_connection()
+    {
+        Host.Load("game");
+        Run("send GameManager showScoresScreen", "send GameManager toggleScores");
+        Assert.Equal("Whoops!", Text("Title"));
+        Run("send GameManager confirmYes", "send GameManager getScores");
+        Assert.False(Shown("Confirm"));
+        Assert.StartsWith("It seems there is a problem", Text("ScoresResults"));
+    }
+}
