@@ -474,9 +474,9 @@ public class MelonController2D : MonoBehaviour
 			
 			if(descending)
 			{
-				// Floor of the vertical speed equals 0 only for speeds in [0, 1). A small downward
-				// speed such as -0.2 floors to -1 and does not count as landed.
-				if(Mathf.Floor(rigidbody2D.velocity.y) == 0 && health > 0)
+				// The vertical speed is rounded, as in the hardness test, so a settling speed such
+				// as -0.2 counts as landed.
+				if(Mathf.Round(rigidbody2D.velocity.y) == 0 && health > 0)
 				{
 					// Landing needs near-zero vertical speed. It counts at or below ground height,
 					// within 10 units of the moon, or within 15 of mars. The moon is tested first,

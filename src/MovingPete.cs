@@ -18,9 +18,14 @@ public class MovingPete : MonoBehaviour {
     }
 	
     public void FixedUpdate() {
-		// Only the right edge wraps, so a negative speed carries Pete off the left side without
-		// returning.
-		if(transform.position.x > ((GameManager) GameObject.Find("GameManager").GetComponent(typeof(GameManager))).max_width/2 + 15) {
+		// Both edges wrap, so Pete comes back whichever way it goes.
+		if(transform.position.x < - (((GameManager) GameObject.Find("GameManager").GetComponent(typeof(GameManager))).max_width/2) - 15) {
+			int new_x = ((GameManager) GameObject.Find("GameManager").GetComponent(typeof(GameManager))).max_width/2 + 15;
+			Vector3 position_temp = transform.position;
+			position_temp.x = new_x;
+			transform.position = position_temp;
+		}
+		else if(transform.position.x > ((GameManager) GameObject.Find("GameManager").GetComponent(typeof(GameManager))).max_width/2 + 15) {
 			int new_x = - (((GameManager) GameObject.Find("GameManager").GetComponent(typeof(GameManager))).max_width/2) - 15;
 			Vector3 position_temp = transform.position;
 			position_temp.x = new_x;
