@@ -95,9 +95,9 @@ public static class Host
             }
             Frames(1);
         }
-        catch (Exception e) when (e is ArgumentException || e is IndexOutOfRangeException || e is FormatException)
+        catch (Exception e) when (e is ArgumentException || e is IndexOutOfRangeException || e is FormatException || e is System.Reflection.TargetInvocationException)
         {
-            Console.WriteLine(e.Message);
+            Console.WriteLine((e.InnerException ?? e).Message);
         }
     }
 
