@@ -77,7 +77,7 @@ namespace UnityEngine
             Send("OnPostRender", b => b.camera);
             foreach (var co in coroutines.ToArray())
             {
-                if (!co.owner || (co.routine.Current is WWW www && !www.isDone)) continue;
+                if (!co.owner) continue;
                 if (!co.routine.MoveNext()) coroutines.Remove(co);
             }
             coroutines.RemoveAll(co => !co.owner);
