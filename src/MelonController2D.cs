@@ -148,6 +148,17 @@ public class MelonController2D : MonoBehaviour
 		else if(Input.GetKeyUp(KeyCode.Space) && charging_jump)
 			releaseJump();
 		
+		if(Input.GetKeyDown(KeyCode.LeftArrow))
+			tapDirection(-1);
+		if(Input.GetKeyDown(KeyCode.RightArrow))
+			tapDirection(1);
+		
+		// The dash, and with tele dash its effect, lasts until the cooldown has passed.
+		if(dashing && Time.time - dash_time >= dash_cooldown)
+			dashing = false;
+		if(tele_fx.activeSelf && Time.time - tele_time >= dash_cooldown)
+			tele_fx.SetActive(false);
+		
 		if(health <= 0 && !showingDeadMelon)
 		{
 			spawnDeadMelon();
@@ -157,14 +168,33 @@ public class MelonController2D : MonoBehaviour
 	
 	public virtual void FixedUpdate()
 	{
+		moveHorizontal = 0;
 		if(Input.GetKey(KeyCode.LeftArrow))
+		{
+			moveHorizontal = -1;
 			pushLeft();
+		}
 		if(Input.GetKey(KeyCode.RightArrow))
+		{
+			moveHorizontal = 1;
 			pushRight();
+		}
 		
 		if(jumped && rigidbody2D.velocity.y < 0)
 			descending = true;
 		in_space = _transform.position.y > space_height;
+		
+		current_speed = in_space ? space_speed : speed;
+		current_linear_speed = in_space ? space_linear_speed : linear_speed;
+		
+		// Held left turns the melon counter-clockwise, held right clockwise, and its sideways
+		// speed stays within the current linear speed.
+		if(moveHorizontal != 0)
+		{
+			rigidbody2D.angularVelocity = -moveHorizontal*current_speed;
+			rigidbody2D.velocity = new Vector2(Mathf.Clamp(rigidbody2D.velocity.x, -current_linear_speed, current_linear_speed), rigidbody2D.velocity.y);
+		}
+		
 		if(_transform.position.y > GameObject.Find("Bar").transform.position.y)
 			min_height_passed = true;
 		
@@ -184,6 +214,27 @@ public class MelonController2D : MonoBehaviour
 	public virtual void pushRight()
 	{
 		rigidbody2D.AddForce (new Vector2(18*Time.fixedDeltaTime, 0), ForceMode2D.Impulse);
+	}
+	
+	public virtual void tapDirection(int direction)
+	{
+		// A second tap the same way within the tap window dashes, once the jump is made, the dash
+		// skill is active and the last dash's cooldown has passed.
+		if(direction == tap_direction && Time.time - tap_time_window <= keytap_time_window && jumped && Time.time - dash_time >= dash_cooldown && ((GameManager) GameObject.Find("GameManager").GetComponent(typeof(GameManager))).skills_active[3])
+		{
+			_transform.position = _transform.position + new Vector3(direction*dash_distance, 0, 0);
+			dashing = true;
+			dash_time = Time.time;
+			
+			if(tele_dash)
+			{
+				tele_time = Time.time;
+				tele_fx.SetActive(true);
+			}
+		}
+		
+		tap_direction = direction;
+		tap_time_window = Time.time;
 	}
 	
 	public virtual void startChargeJump()

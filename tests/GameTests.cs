@@ -33,14 +33,53 @@ public class GameTests : SceneTest
     }
 
     [Fact]
-    public void Arrow_keys_push_the_melon_sideways()
+    public void Arrow_keys_push_and_turn_the_melon_within_its_speeds_and_agility_raises_them()
     {
         Host.Load("game");
-        Run("hold right 10");
+        Run("hold right 30");
+        Assert.Equal(new Vector2(3, 0), Melon.rigidbody2D.velocity);
+        Assert.Equal(-80, Melon.rigidbody2D.angularVelocity);
+        Run("hold left 30");
+        Assert.Equal(-3, Melon.rigidbody2D.velocity.x);
+        Assert.Equal(80, Melon.rigidbody2D.angularVelocity);
+        PlayerPrefs.SetString("saved_skills", "0,0,0,0,0,0,1,0,0");
+        Host.Load("game");
+        Run("hold right 30");
+        Assert.Equal(5, Melon.rigidbody2D.velocity.x);
+        Assert.Equal(-120, Melon.rigidbody2D.angularVelocity);
+    }
+
+    [Fact]
+    public void A_double_tap_after_the_jump_dashes_once_per_cooldown_and_tele_dash_shows_its_effect()
+    {
+        PlayerPrefs.SetString("saved_skills", "1,0,0,1,0,0,0,0,0");
+        Host.Load("game");
+        Run("hold right 1", "hold right 1");
+        Assert.InRange(Melon.transform.position.x, 0, 1);
+        Run("hold space 100", "frames 20");
         float x = Melon.transform.position.x;
-        Assert.True(x > 0);
-        Run("hold left 20");
-        Assert.True(Melon.transform.position.x < x);
+        Run("hold right 1", "hold right 1");
+        Assert.InRange(Melon.transform.position.x - x, 10, 10.5f);
+        Assert.True(Melon.dashing && Shown("Tele"));
+        x = Melon.transform.position.x;
+        Run("hold left 1", "hold left 1");
+        Assert.InRange(Melon.transform.position.x - x, -0.5f, 0.5f);
+        Run("frames 50");
+        Assert.False(Melon.dashing || Shown("Tele"));
+        x = Melon.transform.position.x;
+        Run("hold left 1", "frames 10", "hold left 1");
+        Assert.InRange(Melon.transform.position.x - x, -0.5f, 0.5f);
+    }
+
+    [Fact]
+    public void Without_the_dash_skill_a_double_tap_does_not_dash()
+    {
+        Host.Load("game");
+        Run("hold space 100", "frames 20");
+        float x = Melon.transform.position.x;
+        Run("hold right 1", "hold right 1");
+        Assert.InRange(Melon.transform.position.x - x, 0, 0.5f);
+        Assert.False(Melon.dashing);
     }
 
     [Fact]
@@ -114,6 +153,9 @@ public class GameTests : SceneTest
         Host.Frames(1);
         Assert.True(Melon.in_space && Shown("StarsDown") && !Shown("StarsUp"));
         Assert.Equal(Melon.space_gravity, Melon.rigidbody2D.gravityScale);
+        Run("hold left 40");
+        Assert.Equal(-8, Melon.rigidbody2D.velocity.x);
+        Assert.Equal(70, Melon.rigidbody2D.angularVelocity);
         Melon.transform.position = new Vector3(0, 2500, 0);
         Host.Frames(1);
         Assert.Equal(Melon.space_gravity * 5, Melon.rigidbody2D.gravityScale);

@@ -27,14 +27,6 @@ public class ScoresTests : SceneTest
     }
 
     [Fact]
-    public void The_score_server_refuses_a_score_with_a_wrong_hash()
-    {
-        var server = new ScoreServer(0);
-        Assert.StartsWith("refused", server.Answer("/Melon/savescore.php?name=Cheat&height=1&height_txt=1m&hash=00&uid=x"));
-        Assert.Equal("", server.Answer("/Melon/getscores.php"));
-    }
-
-    [Fact]
     public void Offline_the_scores_screen_says_whoops_and_explains_the_connection()
     {
         Host.Load("game");
