@@ -117,16 +117,19 @@ public class GameManager : MonoBehaviour {
 
     public void Awake(){
         Application.targetFrameRate = 60;
-		string htmlTest=GetHtmlFromUri("http://google.com");
-		if (htmlTest == string.Empty) { 
-			is_connected=false;
-		} else {
-			if (htmlTest.Contains ("schema.org/WebPage")) {
-				is_connected = true;
+		// The connection check runs off the main thread, so a slow network cannot hold up the start.
+		System.Threading.ThreadPool.QueueUserWorkItem(delegate {
+			string htmlTest=GetHtmlFromUri("http://google.com");
+			if (htmlTest == string.Empty) { 
+				is_connected=false;
 			} else {
-						is_connected = false;
+				if (htmlTest.Contains ("schema.org/WebPage")) {
+					is_connected = true;
+				} else {
+							is_connected = false;
+				}
 			}
-		}
+		});
     }
 
     // Use this for initialization

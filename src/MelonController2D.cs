@@ -448,9 +448,11 @@ public class MelonController2D : MonoBehaviour
 			}
 			
 			// The death check comes after all damage for this contact. showEndScreen reads
-			// end_type, so it must be set before the call.
+			// end_type, so it must be set before the call. Pausing, as a landing does, keeps later
+			// contacts from ending the run again.
 			if(health <= 0)
 			{	
+				pause = true;
 				end_type = "Death";
 				showEndScreen();
 				audio_source.PlayOneShot((AudioClip) Resources.Load ("Sounds/crock"));

@@ -229,6 +229,7 @@ public class GameTests : SceneTest
         Assert.True(Shown("Death"));
         Assert.Equal(8, Named("BrokenMelon").transform.Cast<Transform>().Count());
         Assert.False(Named("Melon").renderer.enabled);
+        Assert.DoesNotContain("sound: crock", Output(() => Run("hit bird -20")));
     }
 
     [Fact]

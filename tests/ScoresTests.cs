@@ -1,3 +1,7 @@
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -16,6 +20,8 @@ public class ScoresTests : SceneTest
         server.Answer("/Melon/savescore.php?name=Ann&height=99999&height_txt=00099999Km&hash="
             + GlobalManager.Md5Sum("9999900099999KmYOUR_SECRET_KEY" + SystemInfo.deviceUniqueIdentifier) + "&uid=" + SystemInfo.deviceUniqueIdentifier);
         Host.Load("game");
+        // The connection check runs in the background; wait for it.
+        Assert.True(SpinWait.SpinUntil(() => (bool)typeof(GameManager).GetField("is_connected", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game), 5000));
         Run("send GameManager showScoresScreen", "send GameManager toggleScores");
         Assert.Equal("Enter your name to post score", Text("Title"));
         Run("type Melvin | the Great One", "send GameManager confirmYes", "frames 1");
@@ -35,5 +41,19 @@ public class ScoresTests : SceneTest
         Run("send GameManager confirmYes", "send GameManager getScores");
         Assert.False(Shown("Confirm"));
         Assert.StartsWith("It seems there is a problem", Text("ScoresResults"));
+    }
+
+    [Fact]
+    public void A_stalled_network_does_not_hold_up_the_start()
+    {
+        var stalled = new TcpListener(IPAddress.Loopback, 0);
+        stalled.Start();
+        Proxy(((IPEndPoint)stalled.LocalEndpoint).Port);
+        var clock = Stopwatch.StartNew();
+        Host.Load("game");
+        Assert.True(clock.Elapsed.TotalSeconds < 5);
+        Run("send GameManager showScoresScreen", "send GameManager toggleScores");
+        Assert.Equal("Whoops!", Text("Title"));
+        stalled.Stop();
     }
 }
