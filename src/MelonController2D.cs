@@ -268,9 +268,7 @@ public class MelonController2D : MonoBehaviour
 		this.impulse += this.jump_scale*Time.deltaTime;
 		
 		// Charging releases itself 2 seconds after startChargeJump. Before then nothing happens.
-		if(Time.time - timer_check <= 2)
-			;
-		else
+		if(Time.time - timer_check > 2)
 			this.releaseJump ();
 	}
 	
@@ -319,8 +317,6 @@ public class MelonController2D : MonoBehaviour
 		{
 			Vector3 deathScale = deathMelon.transform.localScale;
 			deathScale.x = _transform.localScale.x;
-			deathMelon.transform.localScale = deathScale;
-			deathScale = deathMelon.transform.localScale;
 			deathScale.y = _transform.localScale.y;
 			deathMelon.transform.localScale = deathScale;
 		}
@@ -329,7 +325,7 @@ public class MelonController2D : MonoBehaviour
 		// the melon's angular velocity.
 		for (uint i = 1; i < 9; ++i)
 		{
-			((Rigidbody2D) ((Transform)deathMelon.transform.Find ("part" + i)).GetComponent(typeof(Rigidbody2D))).angularVelocity = rigidbody2D.angularVelocity*3;
+			((Rigidbody2D) deathMelon.transform.Find ("part" + i).GetComponent(typeof(Rigidbody2D))).angularVelocity = rigidbody2D.angularVelocity*3;
 		}
 	}
 	
@@ -368,10 +364,10 @@ public class MelonController2D : MonoBehaviour
 						health -= 5;
 						audio_source.PlayOneShot((AudioClip) Resources.Load ("Sounds/birdkill"), 0.5F);
 					
-						(((Animator)other.transform.Find("Bird").GetComponent(typeof(Animator)))).Play("birdkill");
+						((Animator)other.transform.Find("Bird").GetComponent(typeof(Animator))).Play("birdkill");
 					
 						if(variant != "_hallo")
-							((GameObject) other.transform.Find("plumas").gameObject).SetActive(true);
+							other.transform.Find("plumas").gameObject.SetActive(true);
 					}
 					else if(other.gameObject.name == "juanlimon")
 						audio_source.PlayOneShot((AudioClip) Resources.Load ("Sounds/pof"), 0.5F);
@@ -460,12 +456,9 @@ public class MelonController2D : MonoBehaviour
 					audio_source.PlayOneShot((AudioClip) Resources.Load ("Sounds/ohh" + variant), 0.5F);
 			}
 			
-			float flife = (float) health;
-			float fmaxlife = (float) max_health;
-			
 			// Health divided by max health sets the life bar's y scale. Example: 150 / 300 gives
 			// 0.5. Negative health gives a negative scale.
-			float life_ratio = flife/fmaxlife;
+			float life_ratio = (float) health/max_health;
 			
 			Vector3 life_scale = lifeBar.transform.Find("Life").localScale;
 			life_scale.y = life_ratio;
@@ -490,7 +483,7 @@ public class MelonController2D : MonoBehaviour
 					else
 						audio_source.PlayOneShot((AudioClip) Resources.Load ("Sounds/crock"));
 				
-					((GameObject) _transform.Find("BrokenHelmet").gameObject).SetActive(true);
+					_transform.Find("BrokenHelmet").gameObject.SetActive(true);
 				}
 			}
 			
@@ -743,24 +736,24 @@ public class MelonController2D : MonoBehaviour
 				// The bed arrow hides below height 5, where the bed is close.
 				if (this._transform.position.y > 5)
 				{
-					((GameObject) this.indicator_bed_group.transform.Find("indicator_bed").gameObject).SetActive(true);
+					this.indicator_bed_group.transform.Find("indicator_bed").gameObject.SetActive(true);
 					
-					// Atan2 gives the direction to the bed in radians; times 180/PI turns it into
+					// Atan2 gives the direction to the bed in radians; times Rad2Deg turns it into
 					// degrees, and +90 rotates it so the arrow points that way. Example: bed
 					// straight below gives -90 + 90 = 0 degrees.
-					float angle = Mathf.Atan2(bed_pos.y - melon_pos.y, bed_pos.x - melon_pos.x) * 180 / Mathf.PI + 90;				
+					float angle = Mathf.Atan2(bed_pos.y - melon_pos.y, bed_pos.x - melon_pos.x) * Mathf.Rad2Deg + 90;				
 					
-					Quaternion bed_rotation = ((GameObject) this.indicator_bed_group.transform.Find("indicator_bed").gameObject).transform.rotation;
+					Quaternion bed_rotation = this.indicator_bed_group.transform.Find("indicator_bed").gameObject.transform.rotation;
 					Vector3 bed_euler = bed_rotation.eulerAngles;
 					bed_euler.z = angle;
 					bed_rotation.eulerAngles = bed_euler;
-					((GameObject) this.indicator_bed_group.transform.Find("indicator_bed").gameObject).transform.rotation = bed_rotation;					//ROTA`CAO BED INDICATION
+					this.indicator_bed_group.transform.Find("indicator_bed").gameObject.transform.rotation = bed_rotation;					//ROTA`CAO BED INDICATION
 				}
 				else
-					((GameObject) this.indicator_bed_group.transform.Find("indicator_bed").gameObject).SetActive(false);
+					this.indicator_bed_group.transform.Find("indicator_bed").gameObject.SetActive(false);
 			}
 			else
-				((GameObject) this.indicator_bed_group.transform.Find("indicator_bed").gameObject).SetActive(false);
+				this.indicator_bed_group.transform.Find("indicator_bed").gameObject.SetActive(false);
 		}
 		else
 			this.indicator_bed_group.SetActive(false);
@@ -791,7 +784,7 @@ public class MelonController2D : MonoBehaviour
 						{
 							if(count < 5)
 							{
-								this.proximity_array[(int) count] = each_object;
+								this.proximity_array[count] = each_object;
 								count++;
 							}
 							else
@@ -806,7 +799,7 @@ public class MelonController2D : MonoBehaviour
 						{
 							if(count < 5)
 							{
-								this.proximity_array[(int) count] = each_object;
+								this.proximity_array[count] = each_object;
 								count++;
 							}
 							else
@@ -821,7 +814,7 @@ public class MelonController2D : MonoBehaviour
 						{
 							if(count < 5)
 							{
-								this.proximity_array[(int) count] = each_object;
+								this.proximity_array[count] = each_object;
 								count++;
 							}
 							else
@@ -834,65 +827,65 @@ public class MelonController2D : MonoBehaviour
 			
 				for (uint i = 0; i < count; ++i)
 				{
-					((GameObject) this.indicator_group.transform.Find("indicator_" + i).gameObject).SetActive(true);
+					this.indicator_group.transform.Find("indicator_" + i).gameObject.SetActive(true);
 					
 					// Same angle rule as the bed arrow. Example: a target straight to the right
 					// gives 0 + 90 = 90 degrees.
-					float angle = Mathf.Atan2(proximity_array[i].transform.position.y - melon_pos.y, proximity_array[i].transform.position.x - melon_pos.x) * 180 / Mathf.PI + 90;				
+					float angle = Mathf.Atan2(proximity_array[i].transform.position.y - melon_pos.y, proximity_array[i].transform.position.x - melon_pos.x) * Mathf.Rad2Deg + 90;				
 					
-					Quaternion indicator_rotation = ((GameObject) this.indicator_group.transform.Find("indicator_" + i).gameObject).transform.rotation;
+					Quaternion indicator_rotation = this.indicator_group.transform.Find("indicator_" + i).gameObject.transform.rotation;
 					Vector3 indicator_euler = indicator_rotation.eulerAngles;
 					indicator_euler.z = angle;
 					indicator_rotation.eulerAngles = indicator_euler;
-					((GameObject) this.indicator_group.transform.Find("indicator_" + i).gameObject).transform.rotation = indicator_rotation;					//ROTAÇÃO DEFAULT INDICATION
-					((GameObject) this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").gameObject).transform.rotation = Quaternion.identity;	//ROTAÇÃO REVERSA DO ÍCONE
+					this.indicator_group.transform.Find("indicator_" + i).gameObject.transform.rotation = indicator_rotation;					//ROTAÇÃO DEFAULT INDICATION
+					this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").gameObject.transform.rotation = Quaternion.identity;	//ROTAÇÃO REVERSA DO ÍCONE
 					
 					if(proximity_array[i].name == "moon")
 					{
-						((GameObject) this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("moon").gameObject).SetActive(true);
-						((GameObject) this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("mars").gameObject).SetActive(false);
-						((GameObject) this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("juan").gameObject).SetActive(false);
-						((GameObject) this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("bhole").gameObject).SetActive(false);
-						((GameObject) this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("warning").gameObject).SetActive(false);
+						this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("moon").gameObject.SetActive(true);
+						this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("mars").gameObject.SetActive(false);
+						this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("juan").gameObject.SetActive(false);
+						this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("bhole").gameObject.SetActive(false);
+						this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("warning").gameObject.SetActive(false);
 					}
 					else if(proximity_array[i].name == "mars")
 					{
-						((GameObject) this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("moon").gameObject).SetActive(false);
-						((GameObject) this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("mars").gameObject).SetActive(true);
-						((GameObject) this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("juan").gameObject).SetActive(false);
-						((GameObject) this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("bhole").gameObject).SetActive(false);
-						((GameObject) this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("warning").gameObject).SetActive(false);
+						this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("moon").gameObject.SetActive(false);
+						this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("mars").gameObject.SetActive(true);
+						this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("juan").gameObject.SetActive(false);
+						this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("bhole").gameObject.SetActive(false);
+						this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("warning").gameObject.SetActive(false);
 					}
 					else if(proximity_array[i].name == "juanlimon")
 					{
-						((GameObject) this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("moon").gameObject).SetActive(false);
-						((GameObject) this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("mars").gameObject).SetActive(false);
-						((GameObject) this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("juan").gameObject).SetActive(true);
-						((GameObject) this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("bhole").gameObject).SetActive(false);
-						((GameObject) this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("warning").gameObject).SetActive(false);
+						this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("moon").gameObject.SetActive(false);
+						this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("mars").gameObject.SetActive(false);
+						this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("juan").gameObject.SetActive(true);
+						this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("bhole").gameObject.SetActive(false);
+						this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("warning").gameObject.SetActive(false);
 					}
 					else if(proximity_array[i].name == "blackhole")
 					{
-						((GameObject) this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("moon").gameObject).SetActive(false);
-						((GameObject) this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("mars").gameObject).SetActive(false);
-						((GameObject) this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("juan").gameObject).SetActive(false);
-						((GameObject) this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("bhole").gameObject).SetActive(true);
-						((GameObject) this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("warning").gameObject).SetActive(false);
+						this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("moon").gameObject.SetActive(false);
+						this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("mars").gameObject.SetActive(false);
+						this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("juan").gameObject.SetActive(false);
+						this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("bhole").gameObject.SetActive(true);
+						this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("warning").gameObject.SetActive(false);
 					}
 					else
 					{						
-						((GameObject) this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("moon").gameObject).SetActive(false);
-						((GameObject) this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("mars").gameObject).SetActive(false);
-						((GameObject) this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("juan").gameObject).SetActive(false);
-						((GameObject) this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("bhole").gameObject).SetActive(false);
-						((GameObject) this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("warning").gameObject).SetActive(true);
+						this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("moon").gameObject.SetActive(false);
+						this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("mars").gameObject.SetActive(false);
+						this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("juan").gameObject.SetActive(false);
+						this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("bhole").gameObject.SetActive(false);
+						this.indicator_group.transform.Find("indicator_" + i).transform.Find ("indicator").Find("icons").Find("warning").gameObject.SetActive(true);
 					}
 				}
 			
 				// Unused indicator slots are turned off, so none keep an old target.
 				for (uint i = count; i < 5; ++i)
 				{
-					((GameObject) this.indicator_group.transform.Find("indicator_" + i).gameObject).SetActive(false);
+					this.indicator_group.transform.Find("indicator_" + i).gameObject.SetActive(false);
 				}
 			}
 			else

@@ -55,8 +55,7 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        public const float PI = (float)Math.PI;
-        public const float Rad2Deg = 180f / PI;
+        public const float Rad2Deg = (float)(180 / Math.PI);
         public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
         public static float Abs(float f) { return Math.Abs(f); }
         public static float Round(float f) { return (float)Math.Round(f); }
