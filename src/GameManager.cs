@@ -104,7 +104,7 @@ public class GameManager : MonoBehaviour {
     uint prev_zone;
     //obstacles
     GameObject[] obstacle_list;
-    uint gb_count;
+    uint obstacle_count;
     //check internet
     bool is_connected;
     //Sound Manager
@@ -296,7 +296,7 @@ public class GameManager : MonoBehaviour {
                             if (partial.Length < 2) {
                                 continue;
                             }
-                            ((TextMesh)scores.transform.Find ("Line_" + (i + 1)).Find ("Name").gameObject.GetComponent (typeof(TextMesh))).text = "#" + ((long)((long)i + from)) + ". " + partial [0];
+                            ((TextMesh)scores.transform.Find ("Line_" + (i + 1)).Find ("Name").gameObject.GetComponent (typeof(TextMesh))).text = "#" + (i + from) + ". " + partial [0];
                             ((TextMesh)scores.transform.Find ("Line_" + (i + 1)).Find ("Height").gameObject.GetComponent (typeof(TextMesh))).text = partial [1];
                         }
                     }
@@ -436,7 +436,7 @@ public class GameManager : MonoBehaviour {
                 reset();
                 break;
             case "SubmitScore" :
-                StartCoroutine(postScore(submitName, (float)PlayerPrefs.GetFloat("saved_height", 0), PlayerPrefs.GetString("saved_height_text", "00000000.00m")));
+                StartCoroutine(postScore(submitName, PlayerPrefs.GetFloat("saved_height", 0), PlayerPrefs.GetString("saved_height_text", "00000000.00m")));
                 confirm.transform.Find("YesNo").gameObject.SetActive(false);
                 confirm.transform.Find("Ok").gameObject.SetActive(false);
                 confirm.transform.Find("Type").gameObject.SetActive(false);
@@ -657,17 +657,17 @@ public class GameManager : MonoBehaviour {
     public void checkSkills(){
         for(int i = 0; i < 9;i ++){
             if(!skills_unlocked[i]){
-                Sprite[] a = Resources.LoadAll<Sprite>("Textures/skills_a");
-                ((SpriteRenderer)GameObject.Find("skill_" + i).GetComponent(typeof(SpriteRenderer))).sprite = a[i];
+                Sprite[] locked_sprites = Resources.LoadAll<Sprite>("Textures/skills_a");
+                ((SpriteRenderer)GameObject.Find("skill_" + i).GetComponent(typeof(SpriteRenderer))).sprite = locked_sprites[i];
             }else if(!skills_active[i]){
-                Sprite[] b = Resources.LoadAll<Sprite>("Textures/skills_b");
-                ((SpriteRenderer)GameObject.Find("skill_" + i).GetComponent(typeof(SpriteRenderer))).sprite = b[i];
+                Sprite[] unlocked_sprites = Resources.LoadAll<Sprite>("Textures/skills_b");
+                ((SpriteRenderer)GameObject.Find("skill_" + i).GetComponent(typeof(SpriteRenderer))).sprite = unlocked_sprites[i];
             }else{
-                Sprite[] c = Resources.LoadAll<Sprite>("Textures/skills_c");
-                ((SpriteRenderer)GameObject.Find("skill_" + i).GetComponent(typeof(SpriteRenderer))).sprite = c[i];
+                Sprite[] active_sprites = Resources.LoadAll<Sprite>("Textures/skills_c");
+                ((SpriteRenderer)GameObject.Find("skill_" + i).GetComponent(typeof(SpriteRenderer))).sprite = active_sprites[i];
             }
-            ((TextMesh)skillScreen.transform.Find("MedalCount").gameObject.GetComponent<TextMesh>()).text = "x " + medal_count;
-            ((TextMesh)skillScreen.transform.Find("BestHeight").gameObject.GetComponent<TextMesh>()).text = "Best: " + PlayerPrefs.GetString("saved_height_text");
+            skillScreen.transform.Find("MedalCount").gameObject.GetComponent<TextMesh>().text = "x " + medal_count;
+            skillScreen.transform.Find("BestHeight").gameObject.GetComponent<TextMesh>().text = "Best: " + PlayerPrefs.GetString("saved_height_text");
         }
     }
 
@@ -756,9 +756,9 @@ public class GameManager : MonoBehaviour {
         Vector3 icons_pos = UICam.camera.ScreenToWorldPoint(new Vector3 (Screen.width, 0, UICam.camera.nearClipPlane));
         int col = 8;
         for(uint i = 0; i < 9;i ++){
-            skillIcons[i].transform.position = new Vector3(icons_pos.x - 0.06f - ((float)col * 0.12f), skillIcons[i].transform.position.y, skillIcons[i].transform.position.z);
+            skillIcons[i].transform.position = new Vector3(icons_pos.x - 0.06f - (col * 0.12f), skillIcons[i].transform.position.y, skillIcons[i].transform.position.z);
             skillIcons[i].transform.position = new Vector3(skillIcons[i].transform.position.x, icons_pos.y + 0.06f, skillIcons[i].transform.position.z);
-            skillIcons_off[i].transform.position = new Vector3(icons_pos.x - 0.06f - ((float)col * 0.12f), skillIcons_off[i].transform.position.y, skillIcons_off[i].transform.position.z);
+            skillIcons_off[i].transform.position = new Vector3(icons_pos.x - 0.06f - (col * 0.12f), skillIcons_off[i].transform.position.y, skillIcons_off[i].transform.position.z);
             skillIcons_off[i].transform.position = new Vector3(skillIcons_off[i].transform.position.x, icons_pos.y + 0.06f, skillIcons_off[i].transform.position.z);
             col --;
         }
@@ -914,18 +914,18 @@ public class GameManager : MonoBehaviour {
                 movingStarsUp.particleSystem.startSpeed = -playerMelon.rigidbody2D.velocity.y;
                 movingStarsUp.particleSystem.maxParticles = (int)(-playerMelon.rigidbody2D.velocity.y);
                 movingStarsUp.particleSystem.startLifetime = 100 * (1/-playerMelon.rigidbody2D.velocity.y);
-                movingStarsUp.particleSystem.emissionRate = (float)(movingStarsUp.particleSystem.maxParticles/4);
-                ParticleSystemRenderer r = movingStarsUp.particleSystem.GetComponent<ParticleSystemRenderer>() as ParticleSystemRenderer; 
-                r.velocityScale = -playerMelon.rigidbody2D.velocity.y/200;
+                movingStarsUp.particleSystem.emissionRate = movingStarsUp.particleSystem.maxParticles/4;
+                ParticleSystemRenderer stars_renderer = movingStarsUp.particleSystem.GetComponent<ParticleSystemRenderer>(); 
+                stars_renderer.velocityScale = -playerMelon.rigidbody2D.velocity.y/200;
             }else{
                 movingStarsDown.SetActive(true);
                 movingStarsUp.SetActive(false);
                 movingStarsDown.particleSystem.startSpeed = playerMelon.rigidbody2D.velocity.y;
                 movingStarsDown.particleSystem.maxParticles = (int)playerMelon.rigidbody2D.velocity.y;
                 movingStarsDown.particleSystem.startLifetime = 100 * (1/playerMelon.rigidbody2D.velocity.y);
-                movingStarsDown.particleSystem.emissionRate = (float)(movingStarsDown.particleSystem.maxParticles/4);
-                ParticleSystemRenderer r = movingStarsDown.particleSystem.GetComponent<ParticleSystemRenderer>() as ParticleSystemRenderer; 
-                r.velocityScale = playerMelon.rigidbody2D.velocity.y/200;
+                movingStarsDown.particleSystem.emissionRate = movingStarsDown.particleSystem.maxParticles/4;
+                ParticleSystemRenderer stars_renderer = movingStarsDown.particleSystem.GetComponent<ParticleSystemRenderer>(); 
+                stars_renderer.velocityScale = playerMelon.rigidbody2D.velocity.y/200;
             }
         }else{
             movingStarsUp.SetActive(false);
@@ -940,9 +940,9 @@ public class GameManager : MonoBehaviour {
         Vector3 scale = new Vector3 (0, 0, 0);
         GameObject obj = null;
         obstacle_list = new GameObject[500];
-        gb_count = 0;
-        obstacle_list[gb_count++] = ((MelonController2D)playerMelon.GetComponent(typeof(MelonController2D))).moon;
-        obstacle_list[gb_count++] = ((MelonController2D)playerMelon.GetComponent(typeof(MelonController2D))).mars;
+        obstacle_count = 0;
+        obstacle_list[obstacle_count++] = ((MelonController2D)playerMelon.GetComponent(typeof(MelonController2D))).moon;
+        obstacle_list[obstacle_count++] = ((MelonController2D)playerMelon.GetComponent(typeof(MelonController2D))).mars;
 	
         position = new Vector3 (UnityEngine.Random.Range(-25, 15), UnityEngine.Random.Range(30, 65), 0);
         scale = new Vector3 (0.35f, 0.35f, 1);
@@ -950,14 +950,14 @@ public class GameManager : MonoBehaviour {
         obj.name = "juanlimon";
         obj.tag = "obstacle";
         obj.transform.localScale = scale;
-        obstacle_list[gb_count++] = obj;
+        obstacle_list[obstacle_count++] = obj;
         position = new Vector3 (UnityEngine.Random.Range(-35, 35), UnityEngine.Random.Range(190, 290), 0);
         scale = new Vector3 (0.75f, 0.75f, 1);
         obj = (GameObject)Instantiate((GameObject)Resources.Load("prefabs/mir" + variant, typeof(GameObject)), position, Quaternion.identity);
         obj.name = "mir";
         obj.tag = "obstacle";
         obj.transform.localScale = scale;
-        obstacle_list[gb_count++] = obj;
+        obstacle_list[obstacle_count++] = obj;
 
         for(i = 0; i < max_clouds - 10; i++){
             position = new Vector3(UnityEngine.Random.Range(-35, 35), UnityEngine.Random.Range(10, 70), UnityEngine.Random.Range(1, 300));
@@ -967,7 +967,7 @@ public class GameManager : MonoBehaviour {
             obj.name = "cloud";
             obj.tag = "cloud";
             obj.transform.localScale = scale;
-            obstacle_list[gb_count++] = obj;
+            obstacle_list[obstacle_count++] = obj;
         }
         for(i = 0; i < 10; i++){
             position = new Vector3(UnityEngine.Random.Range(-35, 35), UnityEngine.Random.Range(10, 70), UnityEngine.Random.Range(-5, -1));
@@ -977,7 +977,7 @@ public class GameManager : MonoBehaviour {
             obj.name = "cloud";
             obj.tag = "cloud";
             obj.transform.localScale = scale;
-            obstacle_list[gb_count++] = obj;
+            obstacle_list[obstacle_count++] = obj;
         }
         for(i = 0; i < max_birds; i++){
             position = new Vector3 (UnityEngine.Random.Range(-35, 35), UnityEngine.Random.Range(5.5f, 40), 0);
@@ -987,7 +987,7 @@ public class GameManager : MonoBehaviour {
             obj.name = "bird";
             obj.tag = "obstacle";
             obj.transform.localScale = scale;
-            obstacle_list[gb_count++] = obj;
+            obstacle_list[obstacle_count++] = obj;
         }
         for(i = 0; i < max_satellites; i++){
             position = new Vector3 (UnityEngine.Random.Range(-35, 35), UnityEngine.Random.Range(70, 200), 0);
@@ -997,7 +997,7 @@ public class GameManager : MonoBehaviour {
             obj.name = "satellite";
             obj.tag = "obstacle";
             obj.transform.localScale = scale;
-            obstacle_list[gb_count++] = obj;
+            obstacle_list[obstacle_count++] = obj;
         }
         for(i = 0; i < max_asteroids; i++){
             position = new Vector3 (UnityEngine.Random.Range(-35, 35), UnityEngine.Random.Range(310, 600), 0);
@@ -1007,7 +1007,7 @@ public class GameManager : MonoBehaviour {
             obj.name = "asteroid";
             obj.tag = "obstacle";
             obj.transform.localScale = scale;
-            obstacle_list[gb_count++] = obj;
+            obstacle_list[obstacle_count++] = obj;
         }
         for(i = 0; i < 40; i ++){
             position = new Vector3 (UnityEngine.Random.Range(-35, 35), UnityEngine.Random.Range(600, 1450), 0);
@@ -1016,7 +1016,7 @@ public class GameManager : MonoBehaviour {
             obj.name = "pete";
             obj.tag = "obstacle";
             obj.transform.localScale = scale;
-            obstacle_list[gb_count++] = obj;
+            obstacle_list[obstacle_count++] = obj;
         }
         for(i = 0; i < 40; i ++){
             position = new Vector3 (UnityEngine.Random.Range(-35, 35), UnityEngine.Random.Range(600, 1000), 0);
@@ -1026,7 +1026,7 @@ public class GameManager : MonoBehaviour {
             obj.name = "asteroid";
             obj.tag = "obstacle";
             obj.transform.localScale = scale;
-            obstacle_list[gb_count++] = obj;
+            obstacle_list[obstacle_count++] = obj;
         }
         for(i = 0; i < 12; i++){
             position = new Vector3 (UnityEngine.Random.Range(-35, 35), UnityEngine.Random.Range(800, 1400), 0);
@@ -1036,7 +1036,7 @@ public class GameManager : MonoBehaviour {
             obj.name = "blackhole";
             obj.tag = "obstacle";
             obj.transform.localScale = scale;
-            obstacle_list[gb_count++] = obj;
+            obstacle_list[obstacle_count++] = obj;
         }
         for(i = 0; i < 20; i++){
             position = new Vector3 (UnityEngine.Random.Range(-35, 35), UnityEngine.Random.Range(1500, 1800), 0);
@@ -1046,7 +1046,7 @@ public class GameManager : MonoBehaviour {
             obj.name = "asteroid";
             obj.tag = "obstacle";
             obj.transform.localScale = scale;
-            obstacle_list[gb_count++] = obj;
+            obstacle_list[obstacle_count++] = obj;
         }
         for(i = 0; i < 12; i++){
             position = new Vector3 (UnityEngine.Random.Range(-35, 35), UnityEngine.Random.Range(1600, 1800), 0);
@@ -1056,12 +1056,12 @@ public class GameManager : MonoBehaviour {
             obj.name = "blackhole";
             obj.tag = "obstacle";
             obj.transform.localScale = scale;
-            obstacle_list[gb_count++] = obj;
+            obstacle_list[obstacle_count++] = obj;
         }
     }
 
     public void cleanObstacles(){
-        for(uint i = 0; i < gb_count; i++){
+        for(uint i = 0; i < obstacle_count; i++){
             if(obstacle_list[i].name != "cloud" && obstacle_list[i].name != "moon" && obstacle_list[i].name != "mars"){
                 ((ObstacleResetter)obstacle_list[i].GetComponent(typeof(ObstacleResetter))).reset();
             }
@@ -1069,7 +1069,7 @@ public class GameManager : MonoBehaviour {
     }
 
     public void destroyObstacles(){
-        for(uint i = 0; i < gb_count; i++){
+        for(uint i = 0; i < obstacle_count; i++){
             if(!string.IsNullOrEmpty(obstacle_list[i].name)){
                 Destroy(obstacle_list[i]);
             }
@@ -1079,7 +1079,7 @@ public class GameManager : MonoBehaviour {
     public void manageObstacles(){
         uint i;
         Vector3 melon_position = playerMelon.transform.position;
-        for(i = 0; i < gb_count; i++){
+        for(i = 0; i < obstacle_count; i++){
             if(obstacle_list[i].name != "cloud"){
                 if((obstacle_list[i].transform.position - melon_position).magnitude > 40){
                     obstacle_list[i].SetActive(false);
@@ -1185,17 +1185,13 @@ public class GameManager : MonoBehaviour {
         {
             using (HttpWebResponse resp = (HttpWebResponse)req.GetResponse())
             {
-                bool isSuccess = false;
-                if ((int)resp.StatusCode < 299 && (int)resp.StatusCode >= 200){
-                    isSuccess = true;
-                }
-                if (isSuccess)
+                if ((int)resp.StatusCode < 299 && (int)resp.StatusCode >= 200)
                 {
                     using (StreamReader reader = new StreamReader (resp.GetResponseStream ())) {
 						//We will limit the size of our readed HTML to improve performance
-						char[] cs = new char[80];
-	                reader.Read(cs,0,cs.Length);
-	                foreach(char ch in cs)
+						char[] buffer = new char[80];
+	                reader.Read(buffer,0,buffer.Length);
+	                foreach(char ch in buffer)
 	                {
 	                    html +=ch;
 					}
@@ -1205,8 +1201,7 @@ public class GameManager : MonoBehaviour {
         }
         catch (System.Exception)
         {
-            string appEx= string.Empty;
-            return appEx;
+            return string.Empty;
         }
         return html;
     }

@@ -596,7 +596,7 @@ public class MelonController2D : MonoBehaviour
 		((GameManager) GameObject.Find ("GameManager").GetComponent(typeof(GameManager))).resetButton.SetActive(false);
 		((GameManager) GameObject.Find ("GameManager").GetComponent(typeof(GameManager))).endScreen.SetActive(true);
 		((GameManager) GameObject.Find ("GameManager").GetComponent(typeof(GameManager))).endScreen.transform.Find(this.end_type).gameObject.SetActive(true);
-		((TextMesh) ((GameManager) GameObject.Find ("GameManager").GetComponent(typeof(GameManager))).endScreen.transform.Find(this.end_type).transform.Find("Height").gameObject.GetComponent(typeof(TextMesh))).text = "" + ((GameManager) GameObject.Find ("GameManager").GetComponent(typeof(GameManager))).current_best_height_text;				//BEST HEIGHT VISUAL
+		((TextMesh) ((GameManager) GameObject.Find ("GameManager").GetComponent(typeof(GameManager))).endScreen.transform.Find(this.end_type).transform.Find("Height").gameObject.GetComponent(typeof(TextMesh))).text = ((GameManager) GameObject.Find ("GameManager").GetComponent(typeof(GameManager))).current_best_height_text;				//BEST HEIGHT VISUAL
 		
 		((GameManager) GameObject.Find ("GameManager").GetComponent(typeof(GameManager))).unlockSkills();
 		
