@@ -100,9 +100,9 @@ public class SelfieManager : MonoBehaviour {
 		// Sharing only works on Android and needs the activity to define aldavexShareIt;
 		// saved_path stays null until a screenshot is saved.
 		if (Application.platform == RuntimePlatform.Android) {
-			AndroidJavaClass outer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-			AndroidJavaObject inner = outer.GetStatic<AndroidJavaObject>("currentActivity");
-			inner.Call("aldavexShareIt", "Melonface", "Look at this beautiful pic I took with Melvin #melonface", "Share with", saved_path);
+			AndroidJavaClass unity_player = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+			AndroidJavaObject activity = unity_player.GetStatic<AndroidJavaObject>("currentActivity");
+			activity.Call("aldavexShareIt", "Melonface", "Look at this beautiful pic I took with Melvin #melonface", "Share with", saved_path);
 		}
 	}
 
@@ -119,9 +119,9 @@ public class SelfieManager : MonoBehaviour {
 		if(GameObject.Find("photo_texture") != null) {
 			byte[] imgbytes = System.IO.File.ReadAllBytes(path);
 			// LoadImage resizes the 1x1 texture to the image's real size.
-			Texture2D tx = new Texture2D(1,1);
-			tx.LoadImage(imgbytes);		
-			GameObject.Find("photo_texture").renderer.material.mainTexture = tx;
+			Texture2D photo = new Texture2D(1,1);
+			photo.LoadImage(imgbytes);		
+			GameObject.Find("photo_texture").renderer.material.mainTexture = photo;
 		}
 	}
 }
