@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// JOBS 1-8, 11 and 16: the game scene as the example builds it, driven as the player would.
+// The game and intro scenes as the example builds them, driven as the player would.
 public class GameTests : SceneTest
 {
     static int Count(string name) { return Engine.Objects.Count(o => o.name == name); }

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 
-// JOBS 12: the obstacles' own scripts, on objects built here, in the game scene (max_width 40).
+// The obstacles' own scripts, on objects built here, in the game scene (max_width 40).
 public class ObstacleTests : SceneTest
 {
     public ObstacleTests() { Host.Load("game"); }

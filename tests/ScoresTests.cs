@@ -6,7 +6,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// JOBS 9: the scores screen through GameManager, against the score server stand-in and without it.
+// The scores screen through GameManager, against the score server stand-in and without it.
 public class ScoresTests : SceneTest
 {
     [Fact]

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// JOBS 10, 14, 15: the selfie scene's cameras, faces and photos, and the score screenshot.
+// The selfie scene's cameras, faces and photos, and the score screenshot.
 public class SelfieTests : SceneTest
 {
     static SelfieManager Selfie { get { return Get<SelfieManager>("Main Camera"); } }

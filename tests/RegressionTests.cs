@@ -1,8 +1,9 @@
 using UnityEngine;
 using Xunit;
 
-// The plain slips mended: obstacles that never reset, Petes that left, landings never counted.
-public class SlipTests : SceneTest
+// Faults once in the scripts, kept from coming back: obstacles that never reset, Petes that left
+// for good, landings never counted.
+public class RegressionTests : SceneTest
 {
     [Fact]
     public void An_obstacle_moved_and_spun_returns_to_its_start_on_reset()
