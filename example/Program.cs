@@ -66,32 +66,32 @@ public static class Host
 
     public static void Execute(string line)
     {
-        var a = Regex.Matches(line, "\"([^\"]*)\"|(\\S+)").Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Value).ToArray();
-        if (a.Length == 0) return;
+        var words = Regex.Matches(line, "\"([^\"]*)\"|(\\S+)").Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Value).ToArray();
+        if (words.Length == 0) return;
         try
         {
-            switch (a[0])
+            switch (words[0])
             {
-                case "load": Load(a[1]); return;
-                case "frames": Frames(int.Parse(a[1])); return;
+                case "load": Load(words[1]); return;
+                case "frames": Frames(int.Parse(words[1])); return;
                 case "hold":
-                    var key = a[1] == "left" ? KeyCode.LeftArrow : a[1] == "right" ? KeyCode.RightArrow : KeyCode.Space;
+                    var key = words[1] == "left" ? KeyCode.LeftArrow : words[1] == "right" ? KeyCode.RightArrow : KeyCode.Space;
                     Input.SetKey(key, true);
-                    Frames(int.Parse(a[2]));
+                    Frames(int.Parse(words[2]));
                     Input.SetKey(key, false);
                     break;
-                case "send": Named(a[1]).SendMessage(a[2], a.Length > 3 ? a[3] : null); break;
+                case "send": Named(words[1]).SendMessage(words[2], words.Length > 3 ? words[3] : null); break;
                 case "type": Input.inputString += line.Substring(line.IndexOf("type") + 5); break;
                 case "hit":
                     var melon = Named("Melon");
-                    var other = Named(a[1]);
+                    var other = Named(words[1]);
                     melon.transform.position = other.transform.position;
-                    if (a.Length > 2) melon.rigidbody2D.velocity.y = float.Parse(a[2], System.Globalization.CultureInfo.InvariantCulture);
+                    if (words.Length > 2) melon.rigidbody2D.velocity.y = float.Parse(words[2], System.Globalization.CultureInfo.InvariantCulture);
                     melon.SendMessage("OnCollisionEnter2D", new Collision2D { gameObject = other });
                     break;
-                case "enter": Named(a[1]).SendMessage("OnTriggerEnter", Named(a[2]).GetComponent<Collider>()); break;
-                case "show": Show(Named(a[1]), ""); return;
-                default: Console.WriteLine("unknown command: " + a[0]); return;
+                case "enter": Named(words[1]).SendMessage("OnTriggerEnter", Named(words[2]).GetComponent<Collider>()); break;
+                case "show": Show(Named(words[1]), ""); return;
+                default: Console.WriteLine("unknown command: " + words[0]); return;
             }
             Frames(1);
         }

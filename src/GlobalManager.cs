@@ -17,8 +17,8 @@ public class GlobalManager : MonoBehaviour {
 		}
 	}
 	
-	public static string Md5Sum(string strToEncrypt) {
-		byte[] bytes = System.Text.Encoding.UTF8.GetBytes(strToEncrypt);
+	public static string Md5Sum(string text) {
+		byte[] bytes = System.Text.Encoding.UTF8.GetBytes(text);
 		return System.Convert.ToHexString(System.Security.Cryptography.MD5.HashData(bytes)).ToLower();
 	}
 }

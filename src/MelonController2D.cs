@@ -747,7 +747,7 @@ public class MelonController2D : MonoBehaviour
 					Vector3 bed_euler = bed_rotation.eulerAngles;
 					bed_euler.z = angle;
 					bed_rotation.eulerAngles = bed_euler;
-					this.indicator_bed_group.transform.Find("indicator_bed").gameObject.transform.rotation = bed_rotation;					//ROTA`CAO BED INDICATION
+					this.indicator_bed_group.transform.Find("indicator_bed").gameObject.transform.rotation = bed_rotation;					//ROTAÇÃO BED INDICATION
 				}
 				else
 					this.indicator_bed_group.transform.Find("indicator_bed").gameObject.SetActive(false);

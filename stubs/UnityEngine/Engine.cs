@@ -109,18 +109,18 @@ namespace UnityEngine
             foreach (var o in Engine.objects.ToArray())
             {
                 if (!o.activeInHierarchy) continue;
-                var b2 = o.rigidbody2D;
-                if (b2)
+                var body2D = o.rigidbody2D;
+                if (body2D)
                 {
-                    b2.velocity.y += gravity * b2.gravityScale * dt;
-                    o.transform.position = o.transform.position + (Vector3)(b2.velocity * dt);
-                    o.transform.Rotate(0, 0, b2.angularVelocity * dt);
+                    body2D.velocity.y += gravity * body2D.gravityScale * dt;
+                    o.transform.position = o.transform.position + (Vector3)(body2D.velocity * dt);
+                    o.transform.Rotate(0, 0, body2D.angularVelocity * dt);
                 }
-                var b3 = o.rigidbody;
-                if (b3)
+                var body = o.rigidbody;
+                if (body)
                 {
-                    if (b3.useGravity) b3.velocity.y += gravity * dt;
-                    o.transform.position = o.transform.position + b3.velocity * dt;
+                    if (body.useGravity) body.velocity.y += gravity * dt;
+                    o.transform.position = o.transform.position + body.velocity * dt;
                 }
             }
         }
